@@ -46,5 +46,5 @@ public sealed class Host : IDisposable
         var page = CoreApi.Pages.Single(); var lines = GUILayout.Draw(() => page.Draw(new AddonUi()));
         lines.Add(page.Notice ?? ""); return lines;
     }
-    public void Dispose() { foreach (var part in Object.FindObjectsOfType<Component>()) Object.Destroy(part.gameObject); Directory.Delete(Folder, true); }
+    public void Dispose() => Directory.Delete(Folder, true);
 }
