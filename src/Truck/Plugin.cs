@@ -104,22 +104,22 @@ public sealed class Plugin : BaseUnityPlugin
                         // progress. After release, the delay starts again from zero.
                         var phys = battery.GetComponent<PhysGrabObject>(); if (phys && phys.playerGrabbing.Count > 0)
                         { ItemStatus(battery, Localizer.Translate("in Benutzung")); continue; }
-                        seen.Add(battery); float after = battery.batteryLife;
-                        if (float.IsNaN(after) || float.IsInfinity(after)) { ItemStatus(battery, Localizer.Translate("ungültiger Ladestand")); continue; }
+                        seen.Add(battery); float level = battery.batteryLife;
+                        if (float.IsNaN(level) || float.IsInfinity(level)) { ItemStatus(battery, Localizer.Translate("ungültiger Ladestand")); continue; }
                         // A new Progress, with a fresh storedAt and empty credit, starts when the
                         // battery is new, the owner changed, or the level moved by more than 0.01
                         // since last recorded, for example through use. This is what resets the
                         // delay and any partial bar.
-                        if (!progress.TryGetValue(battery, out var p) || p.owner != owner || Math.Abs(p.percent - after) > .01f)
-                            progress[battery] = p = new() { storedAt = now, percent = after, owner = owner };
+                        if (!progress.TryGetValue(battery, out var p) || p.owner != owner || Math.Abs(p.percent - level) > .01f)
+                            progress[battery] = p = new() { storedAt = now, percent = level, owner = owner };
                         // A full battery keeps no leftover credit.
-                        if (after >= 100) { p.credit.Reset(); ItemStatus(battery, Localizer.Translate("voll")); continue; }
+                        if (level >= 100) { p.credit.Reset(); ItemStatus(battery, Localizer.Translate("voll")); continue; }
                         if (now - p.storedAt < (local ? delay.Value : otherDelay.Value)) { ItemStatus(battery, Localizer.Translate("wartet")); continue; }
                         charging++; ItemStatus(battery, Localizer.Translate("lädt"));
                         p.credit.Advance(dt, local ? seconds.Value : otherSeconds.Value);
                         // rise is the percent needed to reach the target bar. With 4 bars, a level
                         // of 30 and a target of 2, it is 2 × 25 − 30 = 20.
-                        int bar = RechargeStep.Target(after, battery.batteryBars); double rise = bar * (100d / battery.batteryBars) - after;
+                        int bar = RechargeStep.Target(level, battery.batteryBars); double rise = bar * (100d / battery.batteryBars) - level;
                         // Only whole bars are applied. The device waits until the credit covers
                         // the full gap, and the small epsilon absorbs floating-point rounding.
                         if (bar <= 0 || p.credit.Percent + .000001 < rise) continue;
