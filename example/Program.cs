@@ -25,10 +25,10 @@ while (Console.ReadLine() is { } line)
                 var player = new GameObject(a[1]).AddComponent<PlayerAvatar>(); player.playerName = a[1]; player.steamID = a[2] == "-" ? "" : a[2]; player.isLocal = a[3] == "local";
                 director.PlayerList.Add(player); break;
             case ("item", 7):
-                var body = new GameObject(a[1]); var battery = body.AddComponent<ItemBattery>(); var stored = body.AddComponent<ItemEquippable>(); body.AddComponent<PhysGrabObject>();
+                var owner = Player(a[3]); var body = new GameObject(a[1]); var battery = body.AddComponent<ItemBattery>(); var stored = body.AddComponent<ItemEquippable>(); body.AddComponent<PhysGrabObject>();
                 if (a[2] == "gun") body.AddComponent<ItemGun>(); else if (a[2] == "melee") body.AddComponent<ItemMelee>(); else if (a[2] == "baton") body.AddComponent<ItemStunBaton>();
                 battery.isUnchargable = a[2] == "disposable"; battery.batteryBars = int.Parse(a[6]); battery.batteryLife = Number(a[5]); battery.batteryLifeInt = (int)(battery.batteryLife * battery.batteryBars / 100);
-                stored.owner = Player(a[3]); stored.inventorySpotIndex = int.Parse(a[4]) - 1; stored.equipped = true; break;
+                stored.owner = owner; stored.inventorySpotIndex = int.Parse(a[4]) - 1; stored.equipped = true; break;
             case ("grab", 3): Item(a[1]).GetComponent<PhysGrabObject>().playerGrabbing.Add(Player(a[2])); break;
             case ("release", 2): Item(a[1]).GetComponent<PhysGrabObject>().playerGrabbing.Clear(); break;
             case ("drop", 2): var dropped = Item(a[1]).GetComponent<ItemEquippable>(); dropped.equipped = false; dropped.owner = null; break;
